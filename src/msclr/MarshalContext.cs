@@ -1,0 +1,160 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Collections.Generic;
+
+namespace msclr {
+namespace interop {
+
+internal class context_node_base {
+    public context_node_base() {    }
+    public static Boolean _Needs_Context = true;
+}
+
+internal partial class marshal_context : IDisposable {
+    /// <summary>
+    /// Owns every native buffer handed out by this context; entries live until the context is
+    /// disposed, so returned pointers stay valid only that long.
+    /// </summary>
+    internal readonly LinkedList<Object> _clean_up_list = new LinkedList<Object>();
+    public marshal_context() {    }
+
+    /// <summary>
+    /// Items that are not IDisposable are skipped; the list is not cleared, so a second dispose
+    /// runs each node's Dispose again.
+    /// </summary>
+    private void DisposeNodes() {
+        IDisposable disposable;
+	   Object node = null;
+	   LinkedList<Object>.Enumerator enumerator = _clean_up_list.GetEnumerator();
+        while(enumerator.MoveNext()) {
+            node = enumerator.Current;
+            disposable = node as IDisposable;
+            if (disposable != null)
+                disposable.Dispose();
+        }
+    }
+
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing) {
+        if (disposing)
+            DisposeNodes();
+    }
+
+    public void Dispose() {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+
+    /// <summary>
+    /// The returned pointer belongs to the context; callers must not free it and must not use it
+    /// after Dispose.
+    /// </summary>
+    public unsafe Char* ConvertToNative(ref String _from) {
+        Char* nativeString = marshal_context.MarshalHelper.marshal_as(ref _from, _clean_up_list);
+        return nativeString;
+    }
+
+    public partial class MarshalHelper {
+        public MarshalHelper() {    }
+    }
+}
+
+internal class AnsiStringHandle : context_node_base, IDisposable {
+    private unsafe SByte* _ptr;
+
+    private void Destroy() {
+        FreeNative();
+    }
+
+    private unsafe void FreeNative() {
+        // A null pointer means nothing was allocated, so freeing is skipped.
+        if (_ptr != null)
+            Module1.adb(_ptr);
+    }
+
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing) {
+        if (disposing)
+            Destroy();
+        else
+            FreeNative();
+    }
+
+    public void Dispose() {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+internal class UnicodeStringHandle : context_node_base, IDisposable {
+    private IntPtr _ip;
+
+    /// <summary>
+    /// The string is copied into HGlobal memory and the caller's pointer aimed at it; this handle
+    /// is the only owner and frees it.
+    /// </summary>
+    public unsafe UnicodeStringHandle(Char** _to_object, String _from_object) {
+        IntPtr buffer = Marshal.StringToHGlobalUni(_from_object);
+        _ip = buffer;
+        *_to_object = (Char*)_ip.ToPointer();
+    }
+
+    private void Destroy() {
+        FreeNative();
+    }
+
+    private void FreeNative() {
+        // Zero means no buffer, so FreeHGlobal is not called.
+        if (_ip != IntPtr.Zero)
+            Marshal.FreeHGlobal(_ip);
+    }
+
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing) {
+        if (disposing)
+            Destroy();
+        else
+            FreeNative();
+    }
+
+    public void Dispose() {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+internal class BstrStringHandle : context_node_base, IDisposable {
+    private IntPtr _ip;
+
+    /// <summary>
+    /// The BSTR must be released with FreeBSTR, not FreeHGlobal, because it carries a length prefix
+    /// before the characters.
+    /// </summary>
+    public unsafe BstrStringHandle(Char** _to_object, String from) {
+        IntPtr buffer = Marshal.StringToBSTR(from);
+        _ip = buffer;
+        *_to_object = (Char*)_ip.ToPointer();
+    }
+
+    private void Destroy() {
+        FreeNative();
+    }
+
+    private void FreeNative() {
+        if (_ip != IntPtr.Zero)
+            Marshal.FreeBSTR(_ip);
+    }
+
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing) {
+        if (disposing)
+            Destroy();
+        else
+            FreeNative();
+    }
+
+    public void Dispose() {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+} // namespace interop
+
+} // namespace msclr
