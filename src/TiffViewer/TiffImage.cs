@@ -69,6 +69,14 @@ public partial class TiffImage : IDisposable {
         return result;
     }
 
+    private unsafe void DestroyImage() {
+        if (m_pCxImage != null)
+            Module1.adj(m_pCxImage);
+        m_pCxImage = null;
+        m_filename = null;
+        m_iCurrentFrame = 0;
+    }
+
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing) {
         if (disposing)
             DestroyImage();

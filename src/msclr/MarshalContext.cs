@@ -55,6 +55,13 @@ internal partial class marshal_context : IDisposable {
 
     public partial class MarshalHelper {
         public MarshalHelper() {    }
+
+        public static unsafe Char* marshal_as(ref String _from, LinkedList<Object> _clean_up_list) {
+            Char* nativeString = null;
+            UnicodeStringHandle handle = new UnicodeStringHandle(&nativeString, _from);
+            _clean_up_list.AddLast(handle);
+            return nativeString;
+        }
     }
 }
 
