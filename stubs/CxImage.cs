@@ -14,6 +14,12 @@ internal struct CxImage {
 }
 
 internal static unsafe partial class Module1 {
+    public static CxImage* adi() {
+        CxImage* image = (CxImage*)Marshal.AllocHGlobal(sizeof(CxImage));
+        *image = new CxImage();
+        return image;
+    }
+
     public static void adj(CxImage* image) {
         ads(image);
         Marshal.FreeHGlobal(new IntPtr(image));

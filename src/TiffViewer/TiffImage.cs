@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Drawing;
+using msclr.interop;
 
 namespace TiffViewer
 {
@@ -8,11 +9,25 @@ public partial class TiffImage : IDisposable {
     private unsafe CxImage* m_pCxImage;
     private unsafe Char* m_filename;
     private Int32 m_iCurrentFrame;
+    private marshal_context m_context;
 
     public unsafe TiffImage() {
         m_pCxImage = null;
         m_filename = null;
         m_iCurrentFrame = 0;
+        m_context = null;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe Boolean LoadImage(String filename) {
+        DestroyImage();
+        m_context = new marshal_context();
+        m_filename = m_context.ConvertToNative(ref filename);
+        m_pCxImage = Module1.adi();
+        Boolean loaded = Module1.ado(m_pCxImage, m_filename, 0);
+        if (!loaded)
+            DestroyImage();
+        return loaded;
     }
 
     /// <summary>
@@ -73,6 +88,9 @@ public partial class TiffImage : IDisposable {
         if (m_pCxImage != null)
             Module1.adj(m_pCxImage);
         m_pCxImage = null;
+        if (m_context != null)
+            m_context.Dispose();
+        m_context = null;
         m_filename = null;
         m_iCurrentFrame = 0;
     }
