@@ -56,4 +56,14 @@ public class TiffImageTests {
         tiff.Dispose();
         Assert.Equal(0, tiff.Frames);
     }
+
+    [Fact]
+    public void ContextDisposedTwiceFreesItsStringsOnce() {
+        Type type = typeof(TiffImage).Assembly.GetType("msclr.interop.marshal_context");
+        IDisposable context = (IDisposable)Activator.CreateInstance(type, true);
+        for (Int32 i = 0; i < 2; i++)
+            type.GetMethod("ConvertToNative").Invoke(context, new Object[] { Pages });
+        context.Dispose();
+        context.Dispose();
+    }
 }

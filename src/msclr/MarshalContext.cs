@@ -19,8 +19,8 @@ internal partial class marshal_context : IDisposable {
     public marshal_context() {    }
 
     /// <summary>
-    /// Items that are not IDisposable are skipped; the list is not cleared, so a second dispose
-    /// runs each node's Dispose again.
+    /// Items that are not IDisposable are skipped; the list is cleared, so a second dispose frees
+    /// nothing.
     /// </summary>
     private void DisposeNodes() {
         IDisposable disposable;
@@ -32,6 +32,7 @@ internal partial class marshal_context : IDisposable {
             if (disposable != null)
                 disposable.Dispose();
         }
+        _clean_up_list.Clear();
     }
 
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing) {
@@ -112,6 +113,7 @@ internal class UnicodeStringHandle : context_node_base, IDisposable {
         // Zero means no buffer, so FreeHGlobal is not called.
         if (_ip != IntPtr.Zero)
             Marshal.FreeHGlobal(_ip);
+        _ip = IntPtr.Zero;
     }
 
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing) {
@@ -147,6 +149,7 @@ internal class BstrStringHandle : context_node_base, IDisposable {
     private void FreeNative() {
         if (_ip != IntPtr.Zero)
             Marshal.FreeBSTR(_ip);
+        _ip = IntPtr.Zero;
     }
 
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing) {
