@@ -50,7 +50,6 @@ public partial class TiffImage : IDisposable {
         Image result;
         HDC__* windowDC;
         HWND__* desktop;
-        Image image = null;
         if (m_pCxImage != null) {
             // The file is reloaded only for a different, in-range page; a negative frame passes
             // this check, and an out-of-range one redraws the current page.
@@ -69,14 +68,12 @@ public partial class TiffImage : IDisposable {
             Module1.SelectObject(memoryDC, bitmap);
             Module1.adk(m_pCxImage, memoryDC, 0, 0, (Int32)Module1.adl(m_pCxImage), (Int32)Module1.adm(m_pCxImage), 0, false);
             // FromHbitmap copies the pixels, so the GDI bitmap and DC can be deleted right after.
-            IntPtr hr = new IntPtr(bitmap);
-            image = Image.FromHbitmap(hr);
+            result = Image.FromHbitmap(new IntPtr(bitmap));
             // DC goes first while the bitmap is still selected into it, then the bitmap is
             // deleted, then the window DC is released.
             Module1.DeleteDC(memoryDC);
             Module1.DeleteObject(bitmap);
             Module1.ReleaseDC(desktop, windowDC);
-            result = image;
         }
         else
             result = null;
