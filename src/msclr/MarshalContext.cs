@@ -24,11 +24,9 @@ internal partial class marshal_context : IDisposable {
     /// </summary>
     private void DisposeNodes() {
         IDisposable disposable;
-	   Object node = null;
-	   LinkedList<Object>.Enumerator enumerator = _clean_up_list.GetEnumerator();
+        LinkedList<Object>.Enumerator enumerator = _clean_up_list.GetEnumerator();
         while(enumerator.MoveNext()) {
-            node = enumerator.Current;
-            disposable = node as IDisposable;
+            disposable = enumerator.Current as IDisposable;
             if (disposable != null)
                 disposable.Dispose();
         }
@@ -50,8 +48,7 @@ internal partial class marshal_context : IDisposable {
     /// after Dispose.
     /// </summary>
     public unsafe Char* ConvertToNative(ref String _from) {
-        Char* nativeString = marshal_context.MarshalHelper.marshal_as(ref _from, _clean_up_list);
-        return nativeString;
+        return marshal_context.MarshalHelper.marshal_as(ref _from, _clean_up_list);
     }
 
     public partial class MarshalHelper {
@@ -100,8 +97,7 @@ internal class UnicodeStringHandle : context_node_base, IDisposable {
     /// is the only owner and frees it.
     /// </summary>
     public unsafe UnicodeStringHandle(Char** _to_object, String _from_object) {
-        IntPtr buffer = Marshal.StringToHGlobalUni(_from_object);
-        _ip = buffer;
+        _ip = Marshal.StringToHGlobalUni(_from_object);
         *_to_object = (Char*)_ip.ToPointer();
     }
 
@@ -137,8 +133,7 @@ internal class BstrStringHandle : context_node_base, IDisposable {
     /// before the characters.
     /// </summary>
     public unsafe BstrStringHandle(Char** _to_object, String from) {
-        IntPtr buffer = Marshal.StringToBSTR(from);
-        _ip = buffer;
+        _ip = Marshal.StringToBSTR(from);
         *_to_object = (Char*)_ip.ToPointer();
     }
 
