@@ -9,7 +9,7 @@ namespace std {
 [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
 internal unsafe struct NativeCopyHelper {
     [SpecialName]
-    public static  void CopyAssign(NativeCopyHelper* target, NativeCopyHelper* source) {
+    public static void CopyAssign(NativeCopyHelper* target, NativeCopyHelper* source) {
         Module1.adh(target, source);
     }
 }

@@ -10,7 +10,7 @@ namespace std {
 internal struct NativeMoveHelper {
     [SpecialName]
     public static unsafe void MoveAssign(NativeMoveHelper* target, NativeMoveHelper* source) {
-       Module1.zh(target, source);
+        Module1.zh(target, source);
     }
 }
 
